@@ -84,6 +84,7 @@ namespace ValheimGatherer.Configuration
         public ConfigEntry<bool> MarkRaspberry { get; private set; }
         public ConfigEntry<bool> MarkBlueberry { get; private set; }
         public ConfigEntry<bool> MarkCloudberry { get; private set; }
+        public ConfigEntry<bool> MarkLingonberry { get; private set; }
 
         // 6. Herbs & Plants
         public ConfigEntry<bool> MarkThistle { get; private set; }
@@ -94,6 +95,9 @@ namespace ValheimGatherer.Configuration
         public ConfigEntry<bool> MarkFiddlehead { get; private set; }
         public ConfigEntry<bool> MarkBarley { get; private set; }
         public ConfigEntry<bool> MarkFlax { get; private set; }
+        public ConfigEntry<bool> MarkKaleSeeds { get; private set; }
+        public ConfigEntry<bool> MarkOatSeeds { get; private set; }
+        public ConfigEntry<bool> MarkTimberwoodCone { get; private set; }
 
         // 7. Ores & Veins
         public ConfigEntry<bool> MarkCopper { get; private set; }
@@ -258,6 +262,8 @@ namespace ValheimGatherer.Configuration
                 "Mark blueberry bushes (Black Forest).");
             MarkCloudberry = config.Bind("5 - Specific Resources - Berries", "Cloudberry", false,
                 "Mark cloudberry bushes (Plains).");
+            MarkLingonberry = config.Bind("5 - Specific Resources - Berries", "Lingonberry", false,
+                "Mark lingonberry bushes.");
 
             // Herbs and Plants
             MarkThistle = config.Bind("6 - Specific Resources - Herbs and Plants", "Thistle", false,
@@ -276,6 +282,12 @@ namespace ValheimGatherer.Configuration
                 "Mark barley (Plains).");
             MarkFlax = config.Bind("6 - Specific Resources - Herbs and Plants", "Flax", false,
                 "Mark flax (Plains).");
+            MarkKaleSeeds = config.Bind("6 - Specific Resources - Herbs and Plants", "KaleSeeds", false,
+                "Mark wild kale seeds.");
+            MarkOatSeeds = config.Bind("6 - Specific Resources - Herbs and Plants", "OatSeeds", false,
+                "Mark wild oat seeds.");
+            MarkTimberwoodCone = config.Bind("6 - Specific Resources - Herbs and Plants", "TimberwoodCone", false,
+                "Mark timberwood cones.");
 
             // Ores and Veins
             MarkCopper = config.Bind("7 - Specific Resources - Ores", "CopperDeposit", false,
