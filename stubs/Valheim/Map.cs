@@ -77,7 +77,9 @@ public class Minimap : MonoBehaviour
 
     internal List<PinData> GetSavedPins() => m_pins.FindAll(p => p.m_save);
 
-    internal bool HavePin(PinData other) => m_pins.Exists(p => p.m_name == other.m_name && p.m_pos.Equals(other.m_pos));
+    internal bool HavePin(PinData other) => m_pins.Exists(p => SamePin(p, other));
+
+    internal static bool SamePin(PinData a, PinData b) => a.m_name == b.m_name && a.m_pos.Equals(b.m_pos);
 }
 
 public class Switch : MonoBehaviour { }
@@ -104,7 +106,7 @@ public class MapTable : MonoBehaviour
     {
         foreach (var pin in Minimap.instance.GetSavedPins())
         {
-            if (!m_sharedPins.Exists(p => p.m_name == pin.m_name && p.m_pos.Equals(pin.m_pos)))
+            if (!m_sharedPins.Exists(p => Minimap.SamePin(p, pin)))
                 m_sharedPins.Add(new Minimap.PinData { m_name = pin.m_name, m_type = pin.m_type, m_pos = pin.m_pos, m_save = true, m_ownerID = pin.m_ownerID });
         }
         return true;
