@@ -235,13 +235,18 @@ public class JobTests
         }
 
         Click("Berries");
-        Assert.True(config.TrackBerries.Value && config.MarkRaspberry.Value && config.MarkCloudberry.Value);
+        Assert.True(config.TrackBerries.Value && config.MarkRaspberry.Value && config.MarkLingonberry.Value);
         Click("Thistle");
         Assert.True(config.TrackHerbsAndPlants.Value && config.MarkThistle.Value && !config.MarkDandelion.Value);
         Click("Select All");
-        Assert.True(config.TrackBeehives.Value && config.MarkAncientRoot.Value);
+        Assert.True(config.TrackBeehives.Value && config.MarkAncientRoot.Value && config.MarkTimberwoodCone.Value);
         Click("Deselect All");
         Assert.False(config.TrackBerries.Value || config.MarkThistle.Value);
+        Click("Special POIs & Beehives");
+        Assert.True(config.TrackBeehives.Value && config.MarkBeehive.Value);
+        Click("Special POIs & Beehives");
+        Click("Wild Beehives");
+        Assert.True(config.TrackBeehives.Value && config.MarkBeehive.Value);
 
         Click("General & Pin Settings");
         Click("Interact & Hover");
@@ -350,5 +355,11 @@ public class JobTests
         Assert.Same(egg, ResourcePinMatcher.Match("[G] Test Egg", prefix: "[G] "));
         Assert.True(GathererManager.Instance.TryProcessGameObject(world.Add("TestDragonEggNest")));
         Assert.Equal(Minimap.PinType.Icon0, Assert.Single(world.Pins).m_type);
+
+        Host.Press(KeyCode.F8);
+        Host.Step();
+        Host.Click("Map Icons & Visibility");
+        Host.Step();
+        Assert.Contains(Host.Drawn, control => control.Text == " Raspberries");
     }
 }

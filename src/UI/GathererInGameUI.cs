@@ -298,6 +298,7 @@ namespace ValheimGatherer.UI
                 config.MarkRaspberry.Value = val;
                 config.MarkBlueberry.Value = val;
                 config.MarkCloudberry.Value = val;
+                config.MarkLingonberry.Value = val;
             });
             GUILayout.BeginHorizontal();
             DrawToggle(config.MarkRaspberry, "Raspberries", config.TrackBerries);
@@ -331,6 +332,9 @@ namespace ValheimGatherer.UI
             DrawCategoryHeader("Farming Crops (Wild)", config.TrackFarmingCrops, (val) => {
                 config.MarkBarley.Value = val;
                 config.MarkFlax.Value = val;
+                config.MarkKaleSeeds.Value = val;
+                config.MarkOatSeeds.Value = val;
+                config.MarkTimberwoodCone.Value = val;
             });
             GUILayout.BeginHorizontal();
             DrawToggle(config.MarkBarley, "Barley", config.TrackFarmingCrops);
@@ -361,13 +365,14 @@ namespace ValheimGatherer.UI
 
             // Special (POIs & Beehives)
             DrawCategoryHeader("Special POIs & Beehives", config.TrackSpecial, (val) => {
+                config.TrackBeehives.Value = val;
                 config.MarkBeehive.Value = val;
                 config.MarkVegvisir.Value = val;
                 config.MarkSurtlingSpawner.Value = val;
                 config.MarkAncientRoot.Value = val;
             });
             GUILayout.BeginHorizontal();
-            DrawToggle(config.MarkBeehive, "Wild Beehives", config.TrackSpecial);
+            DrawToggle(config.MarkBeehive, "Wild Beehives", config.TrackBeehives);
             DrawToggle(config.MarkVegvisir, "Vegvisir Runestones", config.TrackSpecial);
             GUILayout.EndHorizontal();
             GUILayout.BeginHorizontal();
@@ -386,10 +391,11 @@ namespace ValheimGatherer.UI
             if (GUILayout.Button("Show All")) foreach (ConfigEntry<bool> entry in config.ResourceVisibility.Values) entry.Value = true;
             if (GUILayout.Button("Hide All")) foreach (ConfigEntry<bool> entry in config.ResourceVisibility.Values) entry.Value = false;
             GUILayout.EndHorizontal();
-            // Every registry definition needs a matching ResourceVisibility entry, or the indexer
-            // throws while drawing this tab.
+            // A definition registered after the config was built has no ResourceVisibility entry
+            // and gets no toggle here.
             foreach (ResourceDefinition definition in ResourceRegistry.AllDefinitions)
-                DrawToggle(config.ResourceVisibility[definition.Id], definition.DisplayName);
+                if (config.ResourceVisibility.TryGetValue(definition.Id, out ConfigEntry<bool> visibility))
+                    DrawToggle(visibility, definition.DisplayName);
             GUILayout.Label("Filters apply to world map and minimap. Other players keep their own visibility choices.", _labelStyle);
         }
 
@@ -514,6 +520,7 @@ namespace ValheimGatherer.UI
             config.MarkRaspberry.Value = val;
             config.MarkBlueberry.Value = val;
             config.MarkCloudberry.Value = val;
+            config.MarkLingonberry.Value = val;
 
             config.MarkThistle.Value = val;
             config.MarkDandelion.Value = val;
@@ -524,6 +531,9 @@ namespace ValheimGatherer.UI
 
             config.MarkBarley.Value = val;
             config.MarkFlax.Value = val;
+            config.MarkKaleSeeds.Value = val;
+            config.MarkOatSeeds.Value = val;
+            config.MarkTimberwoodCone.Value = val;
 
             config.MarkCopper.Value = val;
             config.MarkTin.Value = val;
