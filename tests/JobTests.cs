@@ -360,6 +360,6 @@ public class JobTests
         Host.Step();
         Host.Click("Map Icons & Visibility");
         Host.Step();
-        Assert.Contains(Host.Drawn, control => control.Text == " Raspberries");
+        Assert.Contains(Host.Drawn, control => control.Text == " Ancient Root");
     }
 }
