@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using BepInEx.Logging;
 using HarmonyLib;
 using UnityEngine;
@@ -16,8 +17,8 @@ public class GathererManager
     /// <summary>
     /// The pin list is private in Minimap, so it is read through a Harmony field reference.
     /// </summary>
-    private static readonly AccessTools.FieldRef<Minimap, System.Collections.Generic.List<Minimap.PinData>> PinsFieldRef =
-        AccessTools.FieldRefAccess<Minimap, System.Collections.Generic.List<Minimap.PinData>>("m_pins");
+    private static readonly AccessTools.FieldRef<Minimap, List<Minimap.PinData>> PinsFieldRef =
+        AccessTools.FieldRefAccess<Minimap, List<Minimap.PinData>>("m_pins");
 
     private static GathererManager _instance;
     /// <summary>
@@ -262,7 +263,7 @@ public class GathererManager
     /// <summary>
     /// Same rule as IsDuplicateExistingPin, applied to a given list instead of the minimap.
     /// </summary>
-    public static bool CheckDuplicate(Vector3 pos, string resourceName, System.Collections.Generic.IEnumerable<PinCheckData> existingPins, float radius)
+    public static bool CheckDuplicate(Vector3 pos, string resourceName, IEnumerable<PinCheckData> existingPins, float radius)
     {
         float r2 = radius * radius;
         foreach (var pin in existingPins)

@@ -466,7 +466,7 @@ namespace ValheimGatherer.UI
             GUILayout.Label("Comma-separated prefab names to ALWAYS mark even from other mods (e.g. 'DragonEgg, GoblinTotem').", _labelStyle);
         }
 
-        private void DrawCategoryHeader(string title, ConfigEntry<bool> entry, System.Action<bool> onToggleAll = null)
+        private void DrawCategoryHeader(string title, ConfigEntry<bool> entry, Action<bool> onToggleAll = null)
         {
             GUILayout.BeginHorizontal();
             GUILayout.Label(title, _sectionStyle);
