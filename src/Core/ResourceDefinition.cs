@@ -71,7 +71,7 @@ public class ResourceDefinition
                 return true;
         }
 
-        // Contains or Prefix/Suffix Match by Prefab Name
+        // Prefix Match by Prefab Name
         if (!string.IsNullOrEmpty(prefabName))
         {
             foreach (var pf in PrefabNames)
